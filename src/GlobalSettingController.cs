@@ -640,3 +640,18 @@ public class GlobalSettingController : MonoBehaviour
         OnPlaySe(btnClickSe);
     }
 }
+
+public enum Lang
+{
+    JP,
+    ZH,
+    EN,
+    TW
+}
+
+public enum VolType
+{
+    Bgm,
+    Se,
+    Ts
+}

@@ -315,3 +315,10 @@ public class NormalDataListManager : MonoBehaviour
         }
     }
 }
+
+public enum DataListType
+{
+    Save,
+    Load,
+    Gallery
+}
