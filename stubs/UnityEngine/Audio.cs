@@ -19,17 +19,24 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public bool isPlaying { get; private set; }
+        private bool playing;
+        private double startTime;
+
+        /// <summary>
+        /// A blank clip lasts one second of real time, unless it loops.
+        /// </summary>
+        public bool isPlaying => playing && (loop || Time.unscaledTime - startTime < 1.0);
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         public void Play()
         {
-            isPlaying = clip != null;
+            playing = clip != null;
+            startTime = Time.unscaledTime;
         }
 
         public void Stop()
         {
-            isPlaying = false;
+            playing = false;
         }
 
         public void PlayOneShot(AudioClip clip)

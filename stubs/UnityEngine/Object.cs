@@ -93,6 +93,11 @@ namespace UnityEngine
             return components.OfType<T>().FirstOrDefault();
         }
 
+        public T[] GetComponents<T>()
+        {
+            return components.OfType<T>().ToArray();
+        }
+
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
