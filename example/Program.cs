@@ -144,8 +144,8 @@ public static class Program
                 case TMP_Text text when text.enabled && !string.IsNullOrEmpty(text.text):
                     sb.AppendLine($"text {path}: {text.text.Replace("\n", "\\n")}");
                     break;
-                case Image image when image.enabled && image.color.a > 0:
-                    sb.AppendLine($"image {path}: {image.sprite?.name ?? "blank"}{Alpha(image.color)}");
+                case Image image when image.enabled && image.color.a > 0 && (image.sprite != null || image.color.r + image.color.g + image.color.b < 3f):
+                    sb.AppendLine($"image {path}: {image.sprite?.name ?? "plain"}{Alpha(image.color)}");
                     break;
                 case SpriteRenderer sprite:
                     sb.AppendLine($"sprite {path}: {sprite.sprite?.name ?? "blank"} at {sprite.transform.position}{(sprite.flipX ? ", flipX" : "")}{Alpha(sprite.color)}");

@@ -83,6 +83,7 @@ public static class Scenes
         return toggle;
     }
 
+    private static readonly Sprite highlight = Sprite("highlight");
     private static readonly Sprite[] bodySprites = Sprites("body1", "body2", "body3", "debuff1");
     private static readonly Sprite[] faceSprites = Sprites("smile");
     private static readonly Sprite[] cgSprites = Sprites("cg1");
@@ -115,7 +116,7 @@ public static class Scenes
         for (int i = 1; i <= 6; i++)
         {
             int index = i;
-            Button(btnGroup, $"b{i}", () => controller.OnEscBtnClick(index), () => controller.OnEscBtnEnter(index));
+            Button(btnGroup, $"b{i}", () => controller.OnEscBtnClick(index), () => controller.OnEscBtnEnter(index)).GetComponent<Image>().sprite = highlight;
         }
 
         var clipNames = new[] { "home stage", "关卡中", "voice1", "voice2", "chime" };
@@ -169,7 +170,6 @@ public static class Scenes
 
         var title = Obj("Title");
         var titleController = title.AddComponent<TitleController>();
-        var highlight = Sprite("highlight");
         foreach (var name in new[] { "setting", "load", "start", "gallery", "end" })
         {
             var button = Button(title, name, () => titleController.OnClickFn(name), () => titleController.OnMouseEnterFn(name));
@@ -232,7 +232,9 @@ public static class Scenes
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         var bg = Obj("bg", null, (groundLeft + groundRight) / 2f, 5f);
-        bg.AddComponent<SpriteRenderer>().size = new Vector2(groundRight - groundLeft, 20f);
+        var bgRenderer = bg.AddComponent<SpriteRenderer>();
+        bgRenderer.sprite = Sprite("background");
+        bgRenderer.size = new Vector2(groundRight - groundLeft, 20f);
         var far = Obj("farBackground", null, 0f, 1f);
         far.AddComponent<SpriteRenderer>().sprite = Sprite("far background");
         var middle = Obj("middleBackground", null, 0f, 1f);
