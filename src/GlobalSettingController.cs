@@ -98,7 +98,7 @@ public class GlobalSettingController : MonoBehaviour
         OnLangChange(currLang, true);
         // When the save says full screen, this reapplies it to the screen. OnWinChange ignores the
         // call until SaveManager.initFinish is true.
-        OnWinChange(isFullScreen ? 1 : 0, true);
+        OnWinChange(SaveManager.globalSaveData.isFullScreen ? 1 : 0, true);
     }
 
     public bool isSettingActive

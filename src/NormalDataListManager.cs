@@ -270,7 +270,7 @@ public class NormalDataListManager : MonoBehaviour
                                 TitleController.GetInstance()?.SetProcessing(true);
                             }
                             HideObj();
-                            TextPlayer.Instance?.Hide();
+                            if (TextPlayer.playing) TextPlayer.Instance?.Hide();
                             GlobalSettingController.GetInstance().HideEsc(false);
                             SaveManager.LoadDataBySlot(index);
                             AudioController.Instance?.StopAudio("all");

@@ -185,9 +185,9 @@ public static class SaveManager
 
 public class GlobalSaveData
 {
-    public float volBgm;
-    public float volSe;
-    public float volTs;
+    public float volBgm = 0.5f;
+    public float volSe = 0.5f;
+    public float volTs = 0.5f;
     public Lang currLang;
     public bool isFullScreen;
 }

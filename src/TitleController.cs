@@ -197,6 +197,10 @@ public class TitleController : MonoBehaviour
         {
             NormalDataListManager.ShowObj(1);
         }    
+        else if (btnName == "gallery")
+        {
+            NormalDataListManager.ShowObj(2);
+        }
     }
 
     /// <summary>

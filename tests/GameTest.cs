@@ -25,6 +25,14 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        Relaunch();
+    }
+
+    /// <summary>
+    /// As a new run of the program: no objects, fresh statics, the same save folder.
+    /// </summary>
+    protected void Relaunch()
+    {
         EngineHost.Reset();
         foreach (var (field, value) in statics)
         {
@@ -33,9 +41,49 @@ public abstract class GameTest : IDisposable
         Application.persistentDataPath = dataDir;
     }
 
-    private static object Copy(object value) => value is Array array ? array.Clone() : value;
+    // Arrays and the game's own data objects are copied, so that a test's changes to them stay
+    // in that test.
+    private static object Copy(object value) => value is Array array ? array.Clone()
+        : value is GlobalSaveData ? typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null)
+        : value;
 
-    protected string DataFile(string name) => Path.Combine(dataDir, name);
+    protected string DataFile(string name) => Path.Combine(Application.persistentDataPath, name);
+
+    protected const string Settings = "GlobalSettingController/Canvas/settingBox/";
+    protected const string Esc = "GlobalSettingController/Canvas/gameEscBox/btnGroup/b";
+    protected const string List = "NormalDataListManager/Canvas/";
+
+    /// <summary>
+    /// Runs the commands as typed into the example and gives the screen it prints after them.
+    /// </summary>
+    protected static string Run(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Assert.Null(Program.Run(command));
+        }
+        return Program.Print();
+    }
+
+    /// <summary>
+    /// New Game, then Ctrl held through the opening dialogue.
+    /// </summary>
+    protected static string ToHome()
+    {
+        Program.Start("TitleScene");
+        return Run("click Title/start", "down LeftControl", "wait 1500", "up LeftControl");
+    }
+
+    /// <summary>
+    /// From home, right to door 1, through its dialogue, and in.
+    /// </summary>
+    protected static string ToStage()
+    {
+        ToHome();
+        return Run("down RightArrow", "wait 45", "up RightArrow", "down LeftControl", "wait 100", "up LeftControl", "press E");
+    }
+
+    protected static GameObject Find(string path) => EngineHost.Find(path);
 
     public void Dispose()
     {
