@@ -85,6 +85,56 @@ public abstract class GameTest : IDisposable
 
     protected static GameObject Find(string path) => EngineHost.Find(path);
 
+    protected const string Click = "click TextPlayer/TextClickArea";
+
+    /// <summary>
+    /// Runs frames till done, and gives the screen.
+    /// </summary>
+    protected static string Until(System.Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++)
+        {
+            Program.Run("wait 1");
+        }
+        return Program.Print();
+    }
+
+    /// <summary>
+    /// Waits for a dialogue to start, then holds Ctrl till it ends.
+    /// </summary>
+    protected static string Skip()
+    {
+        Run("wait 20", "down LeftControl");
+        Until(() => !TextPlayer.playing);
+        return Run("up LeftControl");
+    }
+
+    /// <summary>
+    /// Holds Right till the player reaches x.
+    /// </summary>
+    protected static string WalkTo(float x)
+    {
+        Run("down RightArrow");
+        var screen = Until(() => PlayerX >= x);
+        Run("up RightArrow");
+        return screen;
+    }
+
+    /// <summary>
+    /// Into stage1, through its intro, right into the trap and through the first struggle text.
+    /// </summary>
+    protected static string Trapped()
+    {
+        ToStage();
+        Skip();
+        WalkTo(6.1f);
+        return Skip();
+    }
+
+    protected static string Walk(string key, int frames) => Run("down " + key, "wait " + frames, "up " + key);
+
+    protected static float PlayerX => Find("Player").transform.position.x;
+
     public void Dispose()
     {
         if (Directory.Exists(dataDir))
