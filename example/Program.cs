@@ -23,7 +23,14 @@ public static class Program
             if (line.Trim().Length > 0)
             {
                 Console.WriteLine("> " + line);
-                Console.WriteLine(Run(line) ?? Print());
+                try
+                {
+                    Console.WriteLine(Run(line) ?? Print());
+                }
+                catch (Exception e) when (e is FormatException || e is ArgumentException)
+                {
+                    Console.WriteLine("bad command: " + e.Message);
+                }
             }
         }
     }

@@ -3,14 +3,12 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        public Scene(string name, int buildIndex)
+        public Scene(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
 
         public string name { get; }
-        public int buildIndex { get; }
     }
 
     /// <summary>
