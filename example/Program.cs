@@ -131,9 +131,10 @@ public static class Program
     private static void Print(StringBuilder sb, Transform transform, string path)
     {
         var sources = transform.gameObject.GetComponents<Component>();
-        foreach (var source in sources.OfType<AudioSource>())
+        var audio = sources.OfType<AudioSource>().ToList();
+        foreach (var source in audio)
         {
-            var name = sources.OfType<AudioSource>().Count() > 1 ? $"{path}[{sources.OfType<AudioSource>().ToList().IndexOf(source) + 1}]" : path;
+            var name = audio.Count > 1 ? $"{path}[{audio.IndexOf(source) + 1}]" : path;
             foreach (var (clip, volume) in source.oneShots)
             {
                 sb.AppendLine($"one-shot {name}: {clip.name}, volume {volume:0.00}");
