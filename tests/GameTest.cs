@@ -49,6 +49,8 @@ public abstract class GameTest : IDisposable
 
     protected string DataFile(string name) => Path.Combine(Application.persistentDataPath, name);
 
+    protected string JsonRead(string name) => File.ReadAllText(DataFile(name));
+
     protected const string Settings = "GlobalSettingController/Canvas/settingBox/";
     protected const string Esc = "GlobalSettingController/Canvas/gameEscBox/btnGroup/b";
     protected const string List = "NormalDataListManager/Canvas/";

@@ -50,7 +50,7 @@ public class MenuTests : GameTest
         var screen = Run("press LeftArrow", "press A", "press A");
         Assert.Contains("image Title/setting: highlight", screen);
         Assert.Equal(2, screen.Split('\n').Count(l => l.StartsWith("one-shot Title: hover")));
-        screen = Run("press Z");
+        Run("press Z");
         Assert.True(Find(Settings + "bgm").activeInHierarchy);
 
         Run("press Escape", "hover Title/gallery", "press D", "press RightArrow");
@@ -147,7 +147,7 @@ public class MenuTests : GameTest
     public void SaveAsksFirstWritesTheSlotAndShowsItsTimeWhileAutosaveAndCancelWriteNothing()
     {
         ToHome();
-        var autosave = File.ReadAllText(DataFile("saveData1.json"));
+        var autosave = JsonRead("saveData1.json");
 
         var screen = Run("press Escape", $"click {Esc}2", $"click {List}b1");
         Assert.Contains($"text {List}b1/Text (TMP): Auto Save\\n", screen);
@@ -160,7 +160,7 @@ public class MenuTests : GameTest
         screen = Run($"click {List}b2", $"click {List}confirmBox/ok");
         Assert.True(File.Exists(DataFile("saveData2.json")));
         Assert.Matches(@"b2/Text \(TMP\): \d{4}-\d\d-\d\d\\n\d\d-\d\d-\d\d", screen);
-        Assert.Equal(autosave, File.ReadAllText(DataFile("saveData1.json")));
+        Assert.Equal(autosave, JsonRead("saveData1.json"));
     }
 
     [Fact]

@@ -57,8 +57,6 @@ public class PlayTests : GameTest
         Assert.False(File.Exists(DataFile("saveData1.json")));
     }
 
-    private string JsonRead(string name) => File.ReadAllText(DataFile(name));
-
     [Fact]
     public void PlayerMovesTurnsJumpsTwiceAndTheCameraFollowsWithParallax()
     {

@@ -72,7 +72,7 @@ public class TrapTests : GameTest
         Assert.Contains("text TextPlayer/textBg/text: 194", Run("up RightArrow", "wait 20"));
         Assert.StartsWith("== homeScene", Skip());
         Assert.True(Stage1.isFailLearned);
-        Assert.Contains("\"stageLearned\":[true,true]", System.IO.File.ReadAllText(DataFile("saveData1.json")));
+        Assert.Contains("\"stageLearned\":[true,true]", JsonRead("saveData1.json"));
     }
 
     [Fact]
@@ -103,7 +103,7 @@ public class TrapTests : GameTest
         Assert.Contains("text HUD/coin: 0002", screen);
         Assert.NotNull(Find("Coin1"));
         Run("press Escape", $"click {Esc}2", $"click {List}b2", $"click {List}confirmBox/ok");
-        Assert.Contains("\"coin\":2", System.IO.File.ReadAllText(DataFile("saveData2.json")));
+        Assert.Contains("\"coin\":2", JsonRead("saveData2.json"));
     }
 
     [Fact]
