@@ -110,7 +110,7 @@ public class PlayTests : GameTest
         Assert.Contains("text Door2/Text: Locked", Program.Print());
         Walk("RightArrow", 30);
         Assert.Contains("text Door3/Text: Locked", Run("press E"));
-        Walk("LeftArrow", 62);
+        Walk("LeftArrow", 60);
         Assert.StartsWith("== stage1", Run("press E", "wait 2"));
     }
 
