@@ -169,8 +169,7 @@ public class MenuTests : GameTest
         HomeScript.isHomeStartFirst = true;
         CoinManager.CoinCount = 42;
         SaveManager.SaveDataBySlot(3);
-        HomeScript.isHomeStartFirst = false;
-        CoinManager.CoinCount = 0;
+        Relaunch();
         Program.Start("TitleScene");
 
         Assert.Contains($"text {List}pageName: ロード", Run("click Title/load", $"click {List}b2"));

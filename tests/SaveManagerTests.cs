@@ -44,13 +44,7 @@ public class SaveManagerTests : GameTest
         CoinManager.CoinCount = 12;
         SaveManager.SaveDataBySlot(3);
 
-        HomeScript.isHomeStartFirst = false;
-        StageDoor.isEntered = new bool[4];
-        PlayerMovement.isLearnedStruggle = false;
-        PlayerMovement.isLearnedStruggleLose = false;
-        Stage1.isLearned = false;
-        Stage1.isFailLearned = false;
-        CoinManager.CoinCount = 0;
+        Relaunch();
         SaveManager.LoadDataBySlot(3);
 
         Assert.True(HomeScript.isHomeStartFirst);

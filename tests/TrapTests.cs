@@ -7,6 +7,16 @@ public class TrapTests : GameTest
 {
     private static float Bar => Find("HUD/struggleBar").GetComponent<Slider>().value;
 
+    /// <summary>
+    /// Caught by the trap, pressed free with E, and through the lines that follow.
+    /// </summary>
+    private static void Freed()
+    {
+        Trapped();
+        Run("press E", "press E", "press E", "press E", "press E", "press E", "press E", "press E");
+        Skip();
+    }
+
     [Fact]
     public void TrapCatchesThePlayerAndEnoughEPressesFreeItWithTheSuccessSound()
     {
@@ -109,9 +119,7 @@ public class TrapTests : GameTest
     [Fact]
     public void DropTrapFallsWhenItsTriggerIsTouchedAndGoesFarBelowWhileTheMovingTrapGoesToAndFro()
     {
-        Trapped();
-        Run("press E", "press E", "press E", "press E", "press E", "press E", "press E", "press E");
-        Skip();
+        Freed();
         var moving = Enumerable.Range(0, 300).Select(_ => { Program.Run("wait 1"); return Find("MoveTrap").transform.position.x; }).ToList();
         Assert.Equal((20f, 26f), (moving.Min(), moving.Max()));
 
@@ -127,9 +135,7 @@ public class TrapTests : GameTest
     [Fact]
     public void StageEndStopsTheMusicAndPausesForTwoSecondsOfRealTimeThenOpensHome()
     {
-        Trapped();
-        Run("press E", "press E", "press E", "press E", "press E", "press E", "press E", "press E");
-        Skip();
+        Freed();
         WalkTo(14.2f);
         Run("wait 160");
         WalkTo(18.5f);
