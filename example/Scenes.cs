@@ -227,7 +227,7 @@ public static class Scenes
             ("heartManager", heartManager), ("jumpSE", Clip("jump")), ("inTrapS1SE", Clip("trap")), ("struggleSuccessSE", Clip("struggle success")));
         follow.target = player.transform;
 
-        var camera = Obj("Main Camera", null, 0f, 1f);
+        var camera = Obj("Main Camera");
         camera.transform.localPosition = new Vector3(0f, 1f, -10f);
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
