@@ -93,6 +93,11 @@ public class GlobalSettingController : MonoBehaviour
 
     void OnEnable()
     {
+        // A copy that destroyed itself in Awake still gets this call, before its tables are loaded.
+        if (instance != this)
+        {
+            return;
+        }
         // Runs on every re-enable and on the first enable, which comes before Start, so the labels
         // and pause-menu text are refreshed for the current language.
         OnLangChange(currLang, true);

@@ -218,8 +218,13 @@ public class MenuTests : GameTest
         Assert.Contains("audio AudioController[2]: 关卡中, loop", screen);
         Assert.False(TextPlayer.playing);
 
+        var log = new StringWriter();
+        var stderr = System.Console.Error;
+        System.Console.SetError(log);
         screen = Run("press Escape", $"click {Esc}6", "wait 2");
+        System.Console.SetError(stderr);
         Assert.StartsWith("== TitleScene", screen);
+        Assert.DoesNotContain("Exception", log.ToString());
         foreach (var kept in new[] { "GlobalSettingController", "AudioController", "GlobalInputManager", "LocalizationManager", "NormalDataListManager", "TextPlayer" })
         {
             Assert.Single(EngineHost.Roots, r => r.name == kept);

@@ -196,7 +196,7 @@ namespace UnityEngine
             Transform current = this;
             foreach (var part in path.Split('/'))
             {
-                current = current.children.FirstOrDefault(c => c.name == part && !c.gameObject.dying);
+                current = current.children.FirstOrDefault(c => c.name == part);
                 if (current == null)
                 {
                     return null;
