@@ -76,7 +76,7 @@ public class LocalizationManager : MonoBehaviour
         }
 
         //header
-        string[] header = SplitCsvLine(lines[0]);
+        string[] header = SplitCsvLine(lines[0].Trim());
 
         //valid: map column name ( e.g. TW、EN、CN、JP ...）
         Dictionary<string, int> columnIndexMap = new Dictionary<string, int>();

@@ -19,6 +19,24 @@ public class LocalizationTests : GameTest
     }
 
     [Fact]
+    public void ACsvWithCrlfLineEndingsKeepsItsLastColumn()
+    {
+        var csv = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources/i18n/Localization.csv");
+        var text = System.IO.File.ReadAllText(csv);
+        System.IO.File.WriteAllText(csv, text.Replace("\n", "\r\n"));
+        try
+        {
+            Program.Start("TitleScene");
+        }
+        finally
+        {
+            System.IO.File.WriteAllText(csv, text);
+        }
+
+        Assert.Equal("chime", LocalizationManager.Instance.Get("7", "SE"));
+    }
+
+    [Fact]
     public void DropdownSampleShowsBothValuesOrTheErrorWhileThePlaceholderIsUnset()
     {
         Program.Start("DropdownSample");
