@@ -186,7 +186,9 @@ public class TextPlayer : MonoBehaviour
         else
         if (Input.GetKeyUp(KeyCode.LeftControl) || Input.GetKeyUp(KeyCode.RightControl))
         {
-            // Releasing Ctrl resumes normal speed from the same index.
+            // Releasing Ctrl resumes normal speed from the same index. isFast is cleared first, so
+            // a line already shown in full waits for a click.
+            isFast = false;
             if (typingCoroutine != null)
             {
                 StopCoroutine(typingCoroutine);
@@ -196,7 +198,6 @@ public class TextPlayer : MonoBehaviour
             {
                 typingCoroutine = StartCoroutine(TypeText(typingSpeed));
             }
-            isFast = false;
         }
     }
 
