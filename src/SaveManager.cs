@@ -121,8 +121,8 @@ public static class SaveManager
     }
 
     /// <summary>
-    /// Any failure is swallowed, whether a missing file, bad JSON or short arrays. Statics assigned
-    /// before the failing line stay changed.
+    /// A missing file is skipped; bad JSON or short arrays are logged. Statics assigned before the
+    /// failing line stay changed.
     /// </summary>
     public static void LoadDataBySlot(int slot = 1)
     {
@@ -147,9 +147,9 @@ public static class SaveManager
                 Debug.Log($"✅ load success！slot{slot}");
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
-
+            Debug.LogError($"❌ load failed：slot{slot}{e.Message}");
         }
     }
 
