@@ -188,8 +188,9 @@ public class GlobalSettingController : MonoBehaviour
                 int currScrWidth = Screen.currentResolution.width;
                 int searchIndex = 0;
                 // Picks the entry just below the monitor width. For example, a width of 1920 falls
-                // in (1680, 1920], giving index 5 and 1680x945. Widths of 800 or less, or above
-                // 3840, match no interval, so the index stays 0 and the result is 800x600.
+                // in (1680, 1920], giving index 5 and 1680x945. Widths above 3840 give the last
+                // entry, 3840x2160. Widths of 800 or less match no interval, so the index stays 0
+                // and the result is 800x600.
                 for (int i = 0; i < papResW.Length; i++)
                 {    
                     int next = i;
@@ -199,7 +200,7 @@ public class GlobalSettingController : MonoBehaviour
                     }
                     int currW = papResW[i];
                     int nextW = papResW[next];
-                    if (currScrWidth > currW && currScrWidth <= nextW)
+                    if (currScrWidth > currW && (currScrWidth <= nextW || next == i))
                     {
                         searchIndex = i;
                         break;
