@@ -180,10 +180,9 @@ public class GlobalSettingController : MonoBehaviour
         {
             case 0:
                 // 窗口化（向下取最近的标准分辨率）
-                bool isContaint = false;
                 // The widths and heights are paired by index and must stay the same length.
-                int[] papResW = {800, 1280, 1366, 1440, 1600, 1680, 1920, 2300, 2560, 3200, 3840};
-                int[] papResH = {600, 720, 768, 810, 900, 945, 1080, 1290, 1440, 1801, 2160};
+                int[] standardResW = {800, 1280, 1366, 1440, 1600, 1680, 1920, 2300, 2560, 3200, 3840};
+                int[] standardResH = {600, 720, 768, 810, 900, 945, 1080, 1290, 1440, 1801, 2160};
                 isFullScreen = false;
                 int currScrWidth = Screen.currentResolution.width;
                 int searchIndex = 0;
@@ -191,23 +190,23 @@ public class GlobalSettingController : MonoBehaviour
                 // in (1680, 1920], giving index 5 and 1680x945. Widths above 3840 give the last
                 // entry, 3840x2160. Widths of 800 or less match no interval, so the index stays 0
                 // and the result is 800x600.
-                for (int i = 0; i < papResW.Length; i++)
+                for (int i = 0; i < standardResW.Length; i++)
                 {    
                     int next = i;
-                    if (i < papResW.Length-1)
+                    if (i < standardResW.Length-1)
                     {
                         next = i + 1;
                     }
-                    int currW = papResW[i];
-                    int nextW = papResW[next];
+                    int currW = standardResW[i];
+                    int nextW = standardResW[next];
                     if (currScrWidth > currW && (currScrWidth <= nextW || next == i))
                     {
                         searchIndex = i;
                         break;
                     }
                 }
-                int resW = papResW[searchIndex];
-                int resH = papResH[searchIndex];
+                int resW = standardResW[searchIndex];
+                int resH = standardResH[searchIndex];
                 Screen.SetResolution(resW, resH, false);
                 SaveManager.globalSaveData.isFullScreen = false;
                 if (winCheckbox != null)
