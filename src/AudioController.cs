@@ -53,7 +53,7 @@ public class AudioController : MonoBehaviour
         seAudio.volume = setting.GetVol(VolType.Se);
     }
 
-    public void UpdataVolume(float bgm, float se, float ts)
+    public void UpdateVolume(float bgm, float se, float ts)
     {
         tsAudio.volume = ts;
         bgmAudio.volume = bgm;

@@ -71,7 +71,7 @@ public class GlobalSettingController : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         // Runs in Awake, before Start registers the toggle listeners, so setting isOn here does
         // not call OnLangChange.
-        SyncLangFormSave();
+        SyncLangFromSave();
     }
     void Start()
     {
@@ -237,7 +237,7 @@ public class GlobalSettingController : MonoBehaviour
         return currLang;
     }
 
-    private void SyncLangFormSave()
+    private void SyncLangFromSave()
     {
         currLang = SaveManager.globalSaveData.currLang;
         switch (currLang)
@@ -513,7 +513,7 @@ public class GlobalSettingController : MonoBehaviour
         {
             tsVol = vol;
         }
-        AudioController.Instance?.UpdataVolume(bgmVol, seVol, tsVol);
+        AudioController.Instance?.UpdateVolume(bgmVol, seVol, tsVol);
         // isSave is true so the new slider values go into globalSaveData, but they only reach disk
         // when HideSettings("true") runs.
         SyncVol(false, true);
