@@ -585,10 +585,10 @@ public class GlobalSettingController : MonoBehaviour
         {
             case 1:
                 NormalDataListManager.isNewGame = false;
-                NormalDataListManager.ShowObj(1);
+                NormalDataListManager.ShowObj(DataListType.Load);
                 break;
             case 2:
-                NormalDataListManager.ShowObj(0);
+                NormalDataListManager.ShowObj(DataListType.Save);
                 break;
             case 3:
                 ShowSettings();

@@ -37,12 +37,11 @@ public class NormalDataListManager : MonoBehaviour
     private bool[] slotsUsed;
 
     /// <summary>
-    /// type is cast to DataListType. It must be set before activation because OnEnable builds the
-    /// page from it.
+    /// dataListType is set before activation because OnEnable builds the page from it.
     /// </summary>
-    public static void ShowObj(int type)
+    public static void ShowObj(DataListType type)
     {
-        dataListType = (DataListType)type;
+        dataListType = type;
         instance.gameObject.SetActive(true);
     }
 

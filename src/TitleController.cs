@@ -195,11 +195,11 @@ public class TitleController : MonoBehaviour
         }    
         else if (btnName == "load")
         {
-            NormalDataListManager.ShowObj(1);
+            NormalDataListManager.ShowObj(DataListType.Load);
         }    
         else if (btnName == "gallery")
         {
-            NormalDataListManager.ShowObj(2);
+            NormalDataListManager.ShowObj(DataListType.Gallery);
         }
     }
 
