@@ -531,7 +531,7 @@ public class GlobalSettingController : MonoBehaviour
         for (int index = 1; index <= 6; index++)
         {
             GameObject textObj = transform.Find($"Canvas/gameEscBox/btnGroup/b{index}/Text (TMP)")?.gameObject;
-            TextMeshProUGUI tmp = textObj?.gameObject.GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI tmp = textObj?.GetComponent<TextMeshProUGUI>();
             if (tmp != null)
             {
                 string[] keyArr = { "Load", "Save", "Settings", "Continue", "Retry", "Title" };
@@ -625,7 +625,7 @@ public class GlobalSettingController : MonoBehaviour
             {
                 // Exactly one button shows its highlight image; an index outside 1 to 6 turns off
                 // every highlight.
-                b.GetComponent<UnityEngine.UI.Image>().enabled = i == index;
+                b.GetComponent<Image>().enabled = i == index;
             }
         }
     }

@@ -141,13 +141,13 @@ public class NormalDataListManager : MonoBehaviour
 
     private void ConfirmBoxShow(string tip)
     {
-        transform.Find($"Canvas/confirmBox/tipText").gameObject.GetComponent<TextMeshProUGUI>().text = tip;
-        transform.Find($"Canvas/confirmBox").gameObject.SetActive(true);
+        transform.Find("Canvas/confirmBox/tipText").gameObject.GetComponent<TextMeshProUGUI>().text = tip;
+        transform.Find("Canvas/confirmBox").gameObject.SetActive(true);
     }
 
     private void ConfirmBoxHide()
     {
-        transform.Find($"Canvas/confirmBox").gameObject.SetActive(false);
+        transform.Find("Canvas/confirmBox").gameObject.SetActive(false);
     }
 
     /// <summary>
@@ -194,12 +194,12 @@ public class NormalDataListManager : MonoBehaviour
                     {
                         formattedTime = "Auto Save\n" + formattedTime;
                     }
-                    btn.transform.Find($"Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = formattedTime;
+                    btn.transform.Find("Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = formattedTime;
                     slotsUsed[i] = true;
                 }
                 else
                 {
-                    btn.transform.Find($"Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = "Empty";
+                    btn.transform.Find("Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = "Empty";
                     slotsUsed[i] = false;
                 }
             }
@@ -300,15 +300,15 @@ public class NormalDataListManager : MonoBehaviour
         if (show)
         {
             var setting = GlobalSettingController.GetInstance();
-            sideBtns.transform.Find($"s1/Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = setting.GetText("Outfit");
-            sideBtns.transform.Find($"s2/Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = setting.GetText("CG");
-            sideBtns.transform.Find($"s3/Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = setting.GetText("Trap");
+            sideBtns.transform.Find("s1/Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = setting.GetText("Outfit");
+            sideBtns.transform.Find("s2/Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = setting.GetText("CG");
+            sideBtns.transform.Find("s3/Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = setting.GetText("Trap");
             for (int i = 1; i <= 6; i++)
             {
                 var btn = btns.FirstOrDefault(x => x.name == $"b{i}");
                 if (btn != null)
                 {
-                    btn.transform.Find($"Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = "???";
+                    btn.transform.Find("Text (TMP)").gameObject.GetComponent<TextMeshProUGUI>().text = "???";
                 }
             }
         }

@@ -178,7 +178,7 @@ public static class SaveManager
             }
         }
 
-        Debug.Log($"✅ get save list success！{list.Count.ToString()}");
+        Debug.Log($"✅ get save list success！{list.Count}");
         return list;
     }
 }

@@ -14,7 +14,7 @@ public class SceneFade : MonoBehaviour
     /// </summary>
     void Start()
     {
-        Image img = transform.Find($"maskImage").GetComponent<Image>();
+        Image img = transform.Find("maskImage").GetComponent<Image>();
         if (img != null)
         {
             StartCoroutine(StartFade(img));

@@ -47,7 +47,7 @@ public class StageDoor : MonoBehaviour
         // Runs after the text or straight away, and calls Resume even when nothing was paused.
         void onEnd()
         {
-            open = isOpen[doorIndex] ? true : false;
+            open = isOpen[doorIndex];
             string msg = open ? $"[E] stage{doorIndex}" : "Locked";
             text.text = msg;
             text.gameObject.SetActive(true);

@@ -257,7 +257,7 @@ public class TextPlayer : MonoBehaviour
             }
             textComponent.text = fullText;
             // Moving index to the end means a restarted TypeText appends nothing further.
-            index = fullText.ToCharArray().Length;
+            index = fullText.Length;
             tip.SetActive(true);
             isPlaying = false;
             return;
